@@ -88,7 +88,7 @@ namespace DosiBase
         public static bool ForcedExit = false;
 
         [DllImport("kernel32.dll", EntryPoint = "SetSystemTime", SetLastError = true)]
-        public static extern bool SetSystemTime(ref SYSTEMTIME st);
+        public static extern bool SetSystemTime(ref Autosense.SYSTEMTIME st);
 
         public static List<tDoseType> DoseType = new List<tDoseType>(); 
 

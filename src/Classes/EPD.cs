@@ -4,6 +4,7 @@ using System.Management;
 using System.Threading;
 using Reader3Managed.Common;
 using Reader3Managed.Mk3;
+using EventLogEntry = Reader3Managed.Common.EventLogEntry;
 
 namespace DosiBase.Classes
 {
