@@ -420,12 +420,12 @@ namespace DosiBase
                                 AutomaticIssueDeissue = reader["value"].ToString() == "T";
                             }
 
-                            if (reader["Name"].ToString() == "WriteRealTimeClock")
+                            if (reader["Name"].ToString() == "TimeSyncOnIssue")
                             {
                                 WriteRealTimeClock = reader["value"].ToString() == "T";
                             }
 
-                            if (reader["Name"].ToString() == "ClearEPDOnDeissue")
+                            if (reader["Name"].ToString() == "ClearDoseWhenReturn")
                             {
                                 ClearEPDOnDeissue = reader["value"].ToString() == "T";
                             }

@@ -1186,7 +1186,7 @@ namespace DosiBase.Classes
                     return "TruDoseMk3-G";
 
                 case EpdType.Mk3NeutronEpd:
-                    return "TruDoseMk2-N";
+                    return "TruDoseMk3-N";
             }
 
             return "Unknown";

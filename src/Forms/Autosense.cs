@@ -479,8 +479,8 @@ namespace DosiBase.Forms
                     var RelayTime = Program.RelayAfterDeIssue;
                     if (!Program.AutomaticIssueDeissue && Operation != "D")
                     {
-                        SetStatus(lStatus, Program.Translate("Dosimeter is not issued"), Color.Orange);
-                        MessageToServer(EPD.DeviceID.ToString(), "Dosimeter is not issued");
+                        SetStatus(lStatus, Program.Translate("Dosimeter is already issued"), Color.Orange);
+                        MessageToServer(EPD.DeviceID.ToString(), "Dosimeter is already issued");
                         Operation = "";
                         free = true;
                         return;
@@ -672,8 +672,8 @@ namespace DosiBase.Forms
                 {
                     if (!Program.AutomaticIssueDeissue && Operation != "I")
                     {
-                        SetStatus(lStatus, Program.Translate("Dosimeter is already issued"), Color.Orange);
-                        MessageToServer(EPD.DeviceID.ToString(), "Dosimeter is already issued");
+                        SetStatus(lStatus, Program.Translate("Dosimeter is not issued"), Color.Orange);
+                        MessageToServer(EPD.DeviceID.ToString(), "Dosimeter is not issued");
                         Operation = "";
                         free = true;
                         return;
@@ -2054,7 +2054,7 @@ namespace DosiBase.Forms
         [StructLayout(LayoutKind.Sequential)]
         public struct SYSTEMTIME
         {
-            public ushort Year, Month, Day, DayOfWeek;
+            public ushort Year, Month, DayOfWeek, Day;
             public ushort Hour, Minute, Second, Milliseconds;
         }
         
