@@ -170,6 +170,7 @@ namespace Tests
                 post("Status", "Enable");
                 PumpUntil(() => !Shows(form, "panelDisabled"));
 
+                post("Relay", "3");
                 PostToListener(new Dictionary<string, string> { ["TimeSync"] = "1", ["year"] = "2026", ["month"] = "12", ["day"] = "13", ["hour"] = "10", ["minute"] = "20", ["second"] = "30" });
 
                 // While the reader is empty, each pass of the loop clears the message box.
@@ -179,6 +180,7 @@ namespace Tests
                 Assert.Equal("Hello", Label(form, "IMessageBox").Text);
             });
 
+            Assert.Contains("Relay 3", Rows("SELECT value FROM tLog"));
             Assert.Contains("System time updated successfully.", Rows("SELECT value FROM tLog"));
         }
 
