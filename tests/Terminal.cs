@@ -367,12 +367,7 @@ namespace Tests
 
         public static T Get<T>(object target, string field)
         {
-            Type type = target.GetType();
-            while (type.GetField(field, All) == null)
-            {
-                type = type.BaseType;
-            }
-            return (T)type.GetField(field, All).GetValue(target);
+            return (T)target.GetType().GetField(field, All).GetValue(target);
         }
 
         public static void Set(object target, string field, object value)

@@ -87,13 +87,20 @@ namespace Reader3Managed.Common
             {
                 throw new InvalidOperationException("The reader is closed.");
             }
-            return File.Exists(_file) ? JsonConvert.DeserializeObject<DosimeterState>(File.ReadAllText(_file), Settings) : null;
+            if (!File.Exists(_file))
+            {
+                return null;
+            }
+            string text = File.ReadAllText(_file);
+            DosimeterState state = JsonConvert.DeserializeObject<DosimeterState>(text, Settings);
+            state.Text = text;
+            return state;
         }
 
         internal void Write(DosimeterState state)
         {
             string text = JsonConvert.SerializeObject(state, Settings);
-            if (text != File.ReadAllText(_file))
+            if (text != state.Text)
             {
                 File.WriteAllText(_file, text);
             }
@@ -140,6 +147,11 @@ namespace Reader3Managed.Common
         public TimeSpan ClockOffset;
         public Dictionary<MeasurementId, List<AlarmThresholdData>> AlarmThresholds = new Dictionary<MeasurementId, List<AlarmThresholdData>>();
         public DoseProfileConfig DoseProfileConfig = new DoseProfileConfig();
+
+        /// <summary>
+        /// The file's text as it was read; the file is written only when the state differs.
+        /// </summary>
+        internal string Text;
 
         internal EpdId Identity()
         {
