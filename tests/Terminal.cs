@@ -206,15 +206,14 @@ namespace Tests
         }
 
         /// <summary>
-        /// Shows the main screen on a UI thread, with its autosense loop running, and runs body
-        /// there; then ends the loop and closes the screen.
+        /// Shows the main screen on a UI thread as Application.Run does, so that its own Load starts
+        /// the autosense loop, and runs body there; then ends the loop and closes the screen.
         /// </summary>
         public void OnScreen(Action<Autosense> body)
         {
             OnUiThread(() =>
             {
                 var form = new Autosense();
-                CreateHandles(form);
                 form.Show();
                 try
                 {
@@ -326,20 +325,6 @@ namespace Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             return work;
-        }
-
-        /// <summary>
-        /// Mono makes a hidden control's window on the thread that first shows it, and its
-        /// InvokeRequired does not look to the parent's window as .NET does; so the screen's windows
-        /// are all made on the UI thread before its autosense loop starts.
-        /// </summary>
-        private static void CreateHandles(Control control)
-        {
-            IntPtr handle = control.Handle;
-            foreach (Control child in control.Controls)
-            {
-                CreateHandles(child);
-            }
         }
 
         public static int FreePort()

@@ -73,10 +73,24 @@ namespace DosiBase.Forms
             Text = ("DosiBase Terminal " + Program.PRODUCT_VERSION).Trim();
             UpdateUnits();
             btnSignOut.Text = Program.Translate(btnSignOut.Text);
+            CreateHandles(this);
             t = new Thread(Autosensing);
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
             lVersion.Text = "v.:" + Program.PRODUCT_VERSION.ToString();
+        }
+
+        /// <summary>
+        /// Makes the windows of control and all its children on this (the UI) thread, so that the
+        /// autosense thread's InvokeRequired holds for hidden panels under Mono too.
+        /// </summary>
+        private static void CreateHandles(Control control)
+        {
+            IntPtr handle = control.Handle;
+            foreach (Control child in control.Controls)
+            {
+                CreateHandles(child);
+            }
         }
         private void Autosensing()
         {
