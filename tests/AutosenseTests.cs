@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Threading;
 using System.Windows.Forms;
 using DosiBase;
 using DosiBase.Forms;
@@ -159,11 +161,13 @@ namespace Tests
                 PostToListener(new Dictionary<string, string>
                 {
                     ["PostTable"] = "tConfiguration",
-                    ["PostTableData"] = "[{\"RefID\":11,\"Name\":\"TerminalName\",\"Type\":\"T\",\"Value\":\"Gate7\"},{\"RefID\":16,\"Name\":\"PIN\",\"Type\":\"T\",\"Value\":\"99\"}]"
+                    ["PostTableData"] = "[{\"RefID\":11,\"Name\":\"TerminalName\",\"Type\":\"T\",\"Value\":\"Gate 7+\"},{\"RefID\":16,\"Name\":\"PIN\",\"Type\":\"T\",\"Value\":\"99\"}]"
                 });
-                Assert.Equal(new[] { "TerminalName|Gate7", "PIN|99" }, Rows("SELECT Name, Value FROM tConfiguration"));
-                Assert.Equal("Gate7", Program.TerminalName);
+                Assert.Equal(new[] { "TerminalName|Gate 7+", "PIN|99" }, Rows("SELECT Name, Value FROM tConfiguration"));
+                Assert.Equal("Gate 7+", Program.TerminalName);
                 Assert.Equal("99", Program.PIN);
+                Assert.Equal("PostTable=-1", PostToListener(new Dictionary<string, string> { ["PostTable"] = "tConfiguration", ["PostTableData"] = "[{\"Name\":" }));
+                Assert.Equal(2, Rows("SELECT * FROM tConfiguration").Count);
 
                 post("Status", "Disable");
                 PumpUntil(() => Shows(form, "panelDisabled") && Label(form, "lStatus").Text == "Terminal is disabled");
@@ -172,16 +176,22 @@ namespace Tests
 
                 post("Relay", "3");
                 PostToListener(new Dictionary<string, string> { ["TimeSync"] = "1", ["year"] = "2026", ["month"] = "12", ["day"] = "13", ["hour"] = "10", ["minute"] = "20", ["second"] = "30" });
+                Assert.Equal("Ok", post("TimeSync", "1"));
 
                 // While the reader is empty, each pass of the loop clears the message box.
                 terminal.LayDosimeter("Mk3BetaGammaEpd", false);
                 PumpUntil(() => Label(form, "lStatus").Text.StartsWith("Issuing dosimeter: 310245"));
-                post("Message", "Hello");
-                Assert.Equal("Hello", Label(form, "IMessageBox").Text);
+                post("Message", "Hello there");
+                Assert.Equal("Hello there", Label(form, "IMessageBox").Text);
+
+                // A value other than restart or off closes the screen without the shutdown command.
+                Assert.Equal("Ok", post("Shutdown", "now"));
+                PumpUntil(() => !Get<Thread>(form, "t").IsAlive && !Get<HttpListener>(form, "_httpListener").IsListening);
             });
 
             Assert.Contains("Relay 3", Rows("SELECT value FROM tLog"));
             Assert.Contains("System time updated successfully.", Rows("SELECT value FROM tLog"));
+            Assert.Contains("Time syncronisation error", Rows("SELECT value FROM tLog"));
         }
 
         [Fact]

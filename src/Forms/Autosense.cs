@@ -32,6 +32,7 @@ namespace DosiBase.Forms
     public partial class Autosense : Form
     {
         List<string> Log = new List<string>();
+        readonly object LogLock = new object();
         int LogSize = 1000;
         bool Shutdown;
 
@@ -852,21 +853,23 @@ namespace DosiBase.Forms
         public void Logging(string Message)
         {
             Program.WriteLog(Message);
-            if (Message == LastLogMessage)
+            string[] stringsArray;
+            lock (LogLock)
             {
-                Log[0] = DateTime.Now.ToString(Program.FullDateTimeFormat) + " " + Message;
+                if (Message == LastLogMessage)
+                {
+                    Log[0] = DateTime.Now.ToString(Program.FullDateTimeFormat) + " " + Message;
+                }
+                else
+                {
+                    Log.Insert(0, DateTime.Now.ToString(Program.FullDateTimeFormat) + " " + Message);
+                }
+
+                Log = Log.Take(LogSize).ToList();
+                stringsArray = Log.ToArray();
             }
-            else
-            {
-                Log.Insert(0, DateTime.Now.ToString(Program.FullDateTimeFormat) + " " + Message);
-            }
-
-
-
-            Log = Log.Take(LogSize).ToList();
 
             var textboxControl = tbLog;
-            var stringsArray = Log.ToArray();
 
             if (stringsArray != null && stringsArray.Length > 0)
             {
@@ -1032,25 +1035,22 @@ namespace DosiBase.Forms
 
         private void Autosense_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (!Shutdown)
+            using (var PINOnExit = new PINOnExit())
             {
-                using (var PINOnExit = new PINOnExit())
+                if (Shutdown || PINOnExit.ShowDialog() == DialogResult.OK)
                 {
-                    if (PINOnExit.ShowDialog() == DialogResult.OK)
+                    Exiting = true;
+                    if (Program.EpdStack != null)
                     {
-                        Exiting = true;
-                        if (Program.EpdStack != null)
-                        {
-                            Program.EpdStack.CloseEPD();
-                        }
-                        _httpListener?.Stop();
-                        _listenerThread?.Abort();
-                        t.Abort();
+                        Program.EpdStack.CloseEPD();
                     }
-                    else
-                    {
-                        e.Cancel = true;
-                    }
+                    _httpListener?.Stop();
+                    _listenerThread?.Abort();
+                    t.Abort();
+                }
+                else
+                {
+                    e.Cancel = true;
                 }
             }
         }
@@ -1214,12 +1214,19 @@ namespace DosiBase.Forms
                                 if (queryParams.ContainsKey("PostTableData"))
                                 {
                                     var PostTableData = queryParams["PostTableData"];
-                                    ImportFromJson(Table, PostTableData);
-                                    if (Table == "tConfiguration")
+                                    try
                                     {
-                                        Program.ReadSettingsDB();
+                                        ImportFromJson(Table, PostTableData);
+                                        if (Table == "tConfiguration")
+                                        {
+                                            Program.ReadSettingsDB();
+                                        }
+                                        Logging("PostTable" + Table);
                                     }
-                                    Logging("PostTable" + Table);
+                                    catch (Exception)
+                                    {
+                                        pageData = "PostTable=-1";
+                                    }
 
                                 }
 
@@ -1262,7 +1269,8 @@ namespace DosiBase.Forms
                                 {
                                     System.Diagnostics.Process.Start("shutdown", "/s /t 0");
                                 }
-                                Close();
+                                // The screen closes after this request is answered.
+                                BeginInvoke(new Action(Close));
                             }
 
                             if (queryParams.ContainsKey("TimeSync"))
@@ -1279,7 +1287,7 @@ namespace DosiBase.Forms
                                 }
                                 else
                                 {
-                                    Logging("Time syncronisation error" + queryParams["year"]);
+                                    Logging("Time syncronisation error" + yearStr);
                                 }
                             }
 
@@ -1397,8 +1405,8 @@ namespace DosiBase.Forms
                     var keyValue = pair.Split('=');
                     if (keyValue.Length == 2)
                     {
-                        string key = Uri.UnescapeDataString(keyValue[0]);
-                        string value = Uri.UnescapeDataString(keyValue[1]);
+                        string key = WebUtility.UrlDecode(keyValue[0]);
+                        string value = WebUtility.UrlDecode(keyValue[1]);
                         result[key] = value;
                     }
                 }
@@ -1410,7 +1418,7 @@ namespace DosiBase.Forms
         {
 
 
-            var dataList = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json.Replace("+", ""));
+            var dataList = JsonConvert.DeserializeObject<List<Dictionary<string, object>>>(json);
 
             string deleteQuery = "DELETE FROM " + QuoteIdentifier(Table);
 
@@ -1642,7 +1650,6 @@ namespace DosiBase.Forms
                 .Replace("\t", "")  // Remove tabs
                 .Replace("\n", "")  // Remove newlines
                 .Replace("\r", "")  // Remove carriage returns
-                .Replace("\\", "")   // Remove backslashes
                 .Trim();  // Remove leading and trailing spaces
         }
 
@@ -1760,7 +1767,10 @@ namespace DosiBase.Forms
 
             if (lvDeviceAlarmThreshold.Items.Count > 1)
             {
-               
+                if (lvDeviceAlarmThreshold.SelectedItems.Count == 0)
+                {
+                    return;
+                }
                 EPDDeviceThreshold = DosiBase.Classes.EPDDeviceThreshold.ReadEpdDeviceThreshold(lvDeviceAlarmThreshold.SelectedItems[0].SubItems[1].Text);
             }
 
