@@ -81,6 +81,26 @@ namespace Tests
         }
 
         [Fact]
+        public void AReturnWhoseDosesCannotBeReadStoresNothingAndTheTerminalGoesOn()
+        {
+            var terminal = new Terminal();
+            terminal.LayDosimeter("Mk3BetaGammaEpd", true);
+            JObject dosimeter = terminal.ReadDosimeter();
+            dosimeter["Channels"]["Default"] = null;
+            File.WriteAllText(terminal.Dosimeter, dosimeter.ToString());
+
+            terminal.OnScreen(form =>
+            {
+                PumpUntil(() => Rows("SELECT value FROM tLog").Contains("Error Doses could not be read from dosimeter 310245"));
+                Assert.True((bool)terminal.ReadDosimeter()["Issued"]);
+                File.Delete(terminal.Dosimeter);
+                PumpUntil(() => Label(form, "lStatus").Text == "Please, locate dosimeter... ");
+            });
+
+            Assert.Empty(Rows("SELECT * FROM tEPDsIssue"));
+        }
+
+        [Fact]
         public void IssueWritesTheChosenTaskStoresAndReportsItAndCancelIsReported()
         {
             var terminal = new Terminal();

@@ -49,6 +49,9 @@ namespace Tests
             JObject dosimeter = terminal.ReadDosimeter();
             Assert.False((bool)dosimeter["Issued"]);
             Assert.False((bool)dosimeter["On"]);
+
+            File.Delete(terminal.Dosimeter);
+            Assert.Throws<EpdReaderException>(() => epd.DeIssue());
         }
 
         [Theory]

@@ -73,7 +73,7 @@ namespace DosiBase.Classes
         /// <summary>
         /// Once set, nothing in this class clears it. Every later completion callback then returns
         /// before signalling its handle, so each wait on this instance runs to its full timeout and
-        /// the getters return whatever their fields already hold.
+        /// the getters return whatever their fields already hold; DeIssue throws instead.
         /// </summary>
         private bool _skipJob;
 
@@ -624,6 +624,10 @@ namespace DosiBase.Classes
 
             _stopHandleReadDoses.WaitOne(2000);
             _stopHandleReadPeakRates.WaitOne(2000);
+            if (_skipJob)
+            {
+                throw new EpdReaderException(Program.Translate("Doses could not be read from dosimeter") + " " + _deviceID);
+            }
 
             // Channels the device does not report stay at zero dose and zero peak.
             epdValues.Dose1 = decimal.Zero;
@@ -699,9 +703,9 @@ namespace DosiBase.Classes
 
             _stopHandleReadStatus.WaitOne(1500);
 
-            // De-issue is sent only if the device reports itself issued. Switch-off below uses the
-            // same snapshot.
-            if ((_epdStatus.OperatingStatus & OperatingStatus.IsIssued) != 0)
+            // De-issue is sent when the device reports itself issued, or when no status read has
+            // completed on this instance. Switch-off below uses the same snapshot.
+            if (_epdStatus == null || (_epdStatus.OperatingStatus & OperatingStatus.IsIssued) != 0)
             {
                 _stopHandleDeissueEPD = new AutoResetEvent(false);
                 _epd.BeginDeissueEPD(DeissueEPDComplete);
@@ -713,9 +717,9 @@ namespace DosiBase.Classes
             times += "2:" + sss.ElapsedMilliseconds.ToString() + "\n";
             sss = Stopwatch.StartNew();
 
-            // The device is switched off only when it reports being on. A device that is already
-            // off is left untouched.
-            if ((_epdStatus.OperatingStatus & OperatingStatus.OnOffStatus) != 0)
+            // The device is switched off when it reports being on or its status is unknown. A device
+            // that reports itself off is left untouched.
+            if (_epdStatus == null || (_epdStatus.OperatingStatus & OperatingStatus.OnOffStatus) != 0)
             {
                 _stopHandleWriteEpdOnOffState = new AutoResetEvent(false);
                 _epd.BeginWriteEpdOnOffState(false, WriteEpdOnOffStateComplete);

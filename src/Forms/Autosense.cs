@@ -113,6 +113,7 @@ namespace DosiBase.Forms
                     catch (Exception e)
                     {
                         Logging("Error " + e.Message);
+                        free = true;
                     }
                 }
 
