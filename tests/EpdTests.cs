@@ -90,7 +90,7 @@ namespace Tests
             Assert.True(Program.EpdStack.EpdConnected);
 
             File.Delete(terminal.Dosimeter);
-            epd.GetStaus();
+            epd.GetStatus();
 
             Assert.False(Program.EpdStack.EpdConnected);
             var error = Assert.Throws<EpdReaderException>(() => epd.InitDevice());

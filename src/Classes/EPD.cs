@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Management;
 using System.Threading;
 using Reader3Managed.Common;
@@ -36,7 +35,7 @@ namespace DosiBase.Classes
         private AutoResetEvent _stopHandleReadAlarmThresholds;
         private AutoResetEvent _stopHandleReadFactoryCalDate;
         private AutoResetEvent _stopHandleReadCalDueDate;
-        private AutoResetEvent _stopHandlReadDoseProfileConfiguration;
+        private AutoResetEvent _stopHandleReadDoseProfileConfiguration;
         private AutoResetEvent _stopWriteDoseProfileConfigInterval;
         private AutoResetEvent _stopWriteDoseProfileConfigIncremental;
         private AutoResetEvent _stopWriteDoseProfileConfigProfileMeasurands;
@@ -219,7 +218,7 @@ namespace DosiBase.Classes
             _epd.BeginReadEpdType(ReadEpdTypeComplete);
             _epd.BeginReadWearerId(WearerIdType.Primary, ReadWearerIdPrimaryComplete);
             _epd.BeginReadWearerId(WearerIdType.Name, ReadWearerIdNameComplete);
-            _epd.BeginReadEpdIdentities(ReadReadEpdIdentitiesComplete);
+            _epd.BeginReadEpdIdentities(ReadEpdIdentitiesComplete);
             _epd.Commit();
 
 
@@ -230,7 +229,7 @@ namespace DosiBase.Classes
             _stopHandleReadEpdIdentities.WaitOne(1000);
         }
 
-        public EpdStatus GetStaus()
+        public EpdStatus GetStatus()
         {
             _stopHandleReadStatus = new AutoResetEvent(false);
             _epd.BeginReadStatus(ReadStatusComplete);
@@ -251,7 +250,7 @@ namespace DosiBase.Classes
             {
                 _epd3 = (IEpdMk3Interface)_epd;
                 _stopHandleReadTaskId = new AutoResetEvent(false);
-                _epd3.BeginReadTaskId(TaskIdType.TaskName,ReadReadTaskIdComplete);
+                _epd3.BeginReadTaskId(TaskIdType.TaskName,ReadTaskIdComplete);
                 _epd.Commit();
                 _stopHandleReadTaskId.WaitOne(2000);
 
@@ -261,7 +260,7 @@ namespace DosiBase.Classes
                 return null;
         }
 
-        private void ReadReadTaskIdComplete(CompletionToken token)
+        private void ReadTaskIdComplete(CompletionToken token)
         {
             if (_skipJob)
                 return;
@@ -362,10 +361,10 @@ namespace DosiBase.Classes
             // same way.
             _epd3 = (IEpdMk3Interface)_epd;
 
-            _stopHandlReadDoseProfileConfiguration = new AutoResetEvent(false);
+            _stopHandleReadDoseProfileConfiguration = new AutoResetEvent(false);
             _epd3.BeginReadDoseProfileConfiguration(ReadDoseProfileConfigurationComplete);
             _epd3.Commit();
-            _stopHandlReadDoseProfileConfiguration.WaitOne(2000);
+            _stopHandleReadDoseProfileConfiguration.WaitOne(2000);
             return _ProfileConfiguration;
         }
 
@@ -377,7 +376,7 @@ namespace DosiBase.Classes
             try
             {
                 _epd3.EndReadDoseProfileConfiguration(token, out _ProfileConfiguration);
-                _stopHandlReadDoseProfileConfiguration.Set();
+                _stopHandleReadDoseProfileConfiguration.Set();
             }
             catch
             {
@@ -421,22 +420,22 @@ namespace DosiBase.Classes
             // Interval, dose increment and measurands are written in this order. Each is committed
             // and awaited on its own, for at most 3 s in total.
             _stopWriteDoseProfileConfigInterval = new AutoResetEvent(false);
-            _epd3.BeginWriteDoseProfileInterval(Interval, WriteDoseProfileConfigkIntervalComplete);
+            _epd3.BeginWriteDoseProfileInterval(Interval, WriteDoseProfileConfigIntervalComplete);
             _epd3.Commit();
             _stopWriteDoseProfileConfigInterval.WaitOne(1000);
 
             _stopWriteDoseProfileConfigIncremental = new AutoResetEvent(false);
-            _epd3.BeginWriteDoseProfileDoseIncrement(doseIncrement, WriteDoseProfileConfigkIncrementalComplete);
+            _epd3.BeginWriteDoseProfileDoseIncrement(doseIncrement, WriteDoseProfileConfigIncrementalComplete);
             _epd3.Commit();
             _stopWriteDoseProfileConfigIncremental.WaitOne(1000);
 
             _stopWriteDoseProfileConfigProfileMeasurands = new AutoResetEvent(false);
-            _epd3.BeginWriteDoseProfileMeasurands(ids, WriteDoseProfileConfigkMeasurandsComplete);
+            _epd3.BeginWriteDoseProfileMeasurands(ids, WriteDoseProfileConfigMeasurandsComplete);
             _epd3.Commit();
             _stopWriteDoseProfileConfigProfileMeasurands.WaitOne(1000);
         }
 
-        private void WriteDoseProfileConfigkIntervalComplete(CompletionToken token)
+        private void WriteDoseProfileConfigIntervalComplete(CompletionToken token)
         {
             if (_skipJob)
                 return;
@@ -453,7 +452,7 @@ namespace DosiBase.Classes
             }
         }
 
-        private void WriteDoseProfileConfigkIncrementalComplete(CompletionToken token)
+        private void WriteDoseProfileConfigIncrementalComplete(CompletionToken token)
         {
             if (_skipJob)
                 return;
@@ -470,7 +469,7 @@ namespace DosiBase.Classes
             }
         }
 
-        private void WriteDoseProfileConfigkMeasurandsComplete(CompletionToken token)
+        private void WriteDoseProfileConfigMeasurandsComplete(CompletionToken token)
         {
             if (_skipJob)
                 return;
@@ -563,8 +562,6 @@ namespace DosiBase.Classes
         /// </summary>
         public DateTime FactoryCalDate()
         {
-            EPDValues epdValues = new EPDValues();
-
             _stopHandleReadFactoryCalDate = new AutoResetEvent(false);
             _epd.BeginReadFactoryCalDate(ReadFactoryCalDateComplete);
             _epd.Commit();
@@ -575,8 +572,6 @@ namespace DosiBase.Classes
 
         public DateTime CalDueDate()
         {
-            EPDValues epdValues = new EPDValues();
-
             _stopHandleReadCalDueDate = new AutoResetEvent(false);
             _epd.BeginReadCalDueDate(ReadCalDueDateComplete);
             _epd.Commit();
@@ -590,8 +585,6 @@ namespace DosiBase.Classes
             // Reset first, so a timed-out read returns an empty array, not the profile from an
             // earlier call.
             _doseProfileRecordBase = new DoseProfileRecordBase[] { };
-            EPDValues epdValues = new EPDValues();
-            MeasurementId[] ids = new MeasurementId[] { };
 
             _stopHandleReadDoseProfileDoseBase = new AutoResetEvent(false);
             // The profile is requested from the given issue time up to the current local time.
@@ -605,9 +598,6 @@ namespace DosiBase.Classes
 
         public EPDValues DeIssue()
         {
-            string times = "";
-            var ttt = Stopwatch.StartNew();
-            var sss = Stopwatch.StartNew();
             // Both arrays are reset first, so a read that times out leaves them empty instead of
             // holding the previous device's values.
             _doseValues = new DoseValue[] { };
@@ -650,9 +640,7 @@ namespace DosiBase.Classes
             // later entry wins.
             foreach (DoseValue item in _doseValues)
             {
-                MeasurementId measurementId = item.Id;
-
-                switch (measurementId)
+                switch (item.Id)
                 {
                     case MeasurementId.Default:
                         epdValues.Dose1 = (decimal)item.Value;
@@ -691,9 +679,6 @@ namespace DosiBase.Classes
                         break;
                 }
             }
-            sss.Stop();
-            times += "1:" + sss.ElapsedMilliseconds.ToString() + "\n";
-            sss = Stopwatch.StartNew();
 
             // Status is read after the doses, so de-issue and switch-off never alter the values
             // returned here.
@@ -713,9 +698,6 @@ namespace DosiBase.Classes
 
                 _stopHandleDeissueEPD.WaitOne(1000);
             }
-            sss.Stop();
-            times += "2:" + sss.ElapsedMilliseconds.ToString() + "\n";
-            sss = Stopwatch.StartNew();
 
             // The device is switched off when it reports being on or its status is unknown. A device
             // that reports itself off is left untouched.
@@ -726,11 +708,6 @@ namespace DosiBase.Classes
                 _epd.Commit();
                 _stopHandleWriteEpdOnOffState.WaitOne(1000);
             }
-            sss.Stop();
-            times += "3:" + sss.ElapsedMilliseconds.ToString() + "\n";
-            sss = Stopwatch.StartNew();
-            ttt.Stop();
-            times += "Total:" + ttt.ElapsedMilliseconds.ToString() + "\n";
             return epdValues;
         }
 
@@ -1142,7 +1119,7 @@ namespace DosiBase.Classes
             }
         }
 
-        private void ReadReadEpdIdentitiesComplete(CompletionToken token)
+        private void ReadEpdIdentitiesComplete(CompletionToken token)
         {
             if (_skipJob)
                 return;

@@ -210,7 +210,7 @@ namespace DosiBase.Forms
                 SetPanel(panelEPD, '0');
                 SetStatus(lStatus, Program.Translate("Found dosimeter") + ": " + EPD.DeviceID.ToString(), Color.SteelBlue);
                 LastEpd = EPD.DeviceID;
-                var s = EPD.GetStaus();
+                var Status = EPD.GetStatus();
                 var EventLog = EPD.ReadEventLog();
                 DateTime Time= DateTime.Now; 
                 foreach (var Event in EventLog) 
@@ -223,7 +223,7 @@ namespace DosiBase.Forms
                 }
                     
 
-                Reader3Managed.Common.OperatingStatusFlags OperatingStatus = s.OperatingStatus;
+                Reader3Managed.Common.OperatingStatusFlags OperatingStatus = Status.OperatingStatus;
                 Logging("Found dosimeter " + EPD.DeviceID.ToString());
 
                 Dictionary<string, string> StatusDecoded = new Dictionary<string, string>();
@@ -334,7 +334,7 @@ namespace DosiBase.Forms
 
 
 
-                Reader3Managed.Common.FaultStatusFlags FaultStatus = s.FaultStatus;
+                Reader3Managed.Common.FaultStatusFlags FaultStatus = Status.FaultStatus;
 
                 Dictionary<string, string> FaultDecoded = new Dictionary<string, string>();
 
@@ -403,7 +403,7 @@ namespace DosiBase.Forms
                     FaultDecoded.Add("BatteryCritical", "1");
                 }
 
-                Reader3Managed.Common.AlarmStatusFlags AlarmStatus = s.AlarmStatus;
+                Reader3Managed.Common.AlarmStatusFlags AlarmStatus = Status.AlarmStatus;
                 Dictionary<string, string> AlarmDecoded = new Dictionary<string, string>();
                 if ((AlarmStatus & Reader3Managed.Common.AlarmStatusFlags.None) != 0)
                 {
@@ -568,9 +568,9 @@ namespace DosiBase.Forms
                             ["EPDID"] = EPD.DeviceID.ToString(),
                             ["EPDType"] = EPD.EPDType,
                             ["Date"] = DateTime.Now.ToString("s"),
-                            ["IssueCount"] = s.IssueCount,
-                            ["FaultCode"] = s.FaultCode,
-                            ["FaultCodeDecoded"] = s.FaultCodeDecoded,
+                            ["IssueCount"] = Status.IssueCount,
+                            ["FaultCode"] = Status.FaultCode,
+                            ["FaultCodeDecoded"] = Status.FaultCodeDecoded,
                             ["Status"] = StatusDecoded,
                             ["Fault"] = FaultDecoded,
                             ["Alarm"] = AlarmDecoded,
@@ -579,7 +579,7 @@ namespace DosiBase.Forms
                             ["ProfileDose"] = doseRecords,
                             ["ProfileEvent"] = eventRecords,
                             ["EPDValues"] = values,
-                            ["DoseAlarms"] = s.DoseAlarms,
+                            ["DoseAlarms"] = Status.DoseAlarms,
                             ["EPDlog"] = EventLog
                         };
 
@@ -617,7 +617,7 @@ namespace DosiBase.Forms
                             cmd.Parameters.AddWithValue("@Did", EPD.DeviceID.ToString());
                             cmd.Parameters.AddWithValue("@Status", "D");
                             cmd.Parameters.AddWithValue("@Time", DateTime.Now.ToString());
-                            cmd.Parameters.AddWithValue("@IssueCount", s.IssueCount);
+                            cmd.Parameters.AddWithValue("@IssueCount", Status.IssueCount);
                             cmd.ExecuteNonQuery();
                         }
                         sql = "SELECT last_insert_rowid();";
