@@ -117,7 +117,7 @@ namespace Tests
                 Set(form, "WearerPrimaryID", "1001");
                 Set(form, "WearerID2", "Maintenance");
                 Set(form, "WearerID3", "Unit 2");
-                Call(form, "FillTreashold", "RB-01,0");
+                Call(form, "FillThreshold", "RB-01,0");
                 Autosense.SetPanel(Get<Panel>(form, "panelIssue"), 'I');
                 ListView tasks = Get<ListView>(form, "lvDeviceAlarmThreshold");
                 Assert.Equal(new[] { "-", "Reactor building" }, tasks.Items.Cast<ListViewItem>().Select(i => i.Text));
@@ -206,7 +206,7 @@ namespace Tests
 
                 // A value other than restart or off closes the screen without the shutdown command.
                 Assert.Equal("Ok", post("Shutdown", "now"));
-                PumpUntil(() => !Get<Thread>(form, "t").IsAlive && !Get<HttpListener>(form, "_httpListener").IsListening);
+                PumpUntil(() => !Get<Thread>(form, "_autosenseThread").IsAlive && !Get<HttpListener>(form, "_httpListener").IsListening);
             });
 
             Assert.Contains("Relay 3", Rows("SELECT value FROM tLog"));

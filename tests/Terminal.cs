@@ -222,7 +222,7 @@ namespace Tests
                 finally
                 {
                     Set(form, "Exiting", true);
-                    Thread loop = Get<Thread>(form, "t");
+                    Thread loop = Get<Thread>(form, "_autosenseThread");
                     PumpUntil(() => !loop.IsAlive);
                     Set(form, "Shutdown", true);
                     Get<HttpListener>(form, "_httpListener").Stop();

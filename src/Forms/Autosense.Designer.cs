@@ -50,7 +50,7 @@ namespace DosiBase.Forms
             this.pictureOffline = new System.Windows.Forms.PictureBox();
             this.pictureRelay = new System.Windows.Forms.PictureBox();
             this.pictureOnline = new System.Windows.Forms.PictureBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this.bRecreateIssueTable = new System.Windows.Forms.Button();
             this.IMessageBox = new System.Windows.Forms.Label();
             this.timerMessage = new System.Windows.Forms.Timer(this.components);
             this.panelIssue = new System.Windows.Forms.Panel();
@@ -479,7 +479,7 @@ namespace DosiBase.Forms
             this.panelHeader.Controls.Add(this.pictureOffline);
             this.panelHeader.Controls.Add(this.pictureRelay);
             this.panelHeader.Controls.Add(this.pictureOnline);
-            this.panelHeader.Controls.Add(this.button1);
+            this.panelHeader.Controls.Add(this.bRecreateIssueTable);
             this.panelHeader.Controls.Add(this.lSystemStatus);
             this.panelHeader.Controls.Add(this.btnSignOut);
             this.panelHeader.Location = new System.Drawing.Point(-1, 971);
@@ -529,17 +529,17 @@ namespace DosiBase.Forms
             this.pictureOnline.TabIndex = 10;
             this.pictureOnline.TabStop = false;
             // 
-            // button1
+            // bRecreateIssueTable
             // 
-            this.button1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.button1.Location = new System.Drawing.Point(1600, 8);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(62, 39);
-            this.button1.TabIndex = 9;
-            this.button1.Text = "Go";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Visible = false;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.bRecreateIssueTable.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.bRecreateIssueTable.Location = new System.Drawing.Point(1600, 8);
+            this.bRecreateIssueTable.Name = "bRecreateIssueTable";
+            this.bRecreateIssueTable.Size = new System.Drawing.Size(62, 39);
+            this.bRecreateIssueTable.TabIndex = 9;
+            this.bRecreateIssueTable.Text = "Go";
+            this.bRecreateIssueTable.UseVisualStyleBackColor = true;
+            this.bRecreateIssueTable.Visible = false;
+            this.bRecreateIssueTable.Click += new System.EventHandler(this.bRecreateIssueTable_Click);
             // 
             // IMessageBox
             // 
@@ -557,7 +557,7 @@ namespace DosiBase.Forms
             // 
             // timerMessage
             // 
-            this.timerMessage.Tick += new System.EventHandler(this.timer1_Tick);
+            this.timerMessage.Tick += new System.EventHandler(this.timerMessage_Tick);
             // 
             // panelIssue
             // 
@@ -955,7 +955,7 @@ namespace DosiBase.Forms
         private System.Windows.Forms.Panel panelHeader;
         private System.Windows.Forms.Label IMessageBox;
         private System.Windows.Forms.Timer timerMessage;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button bRecreateIssueTable;
         private System.Windows.Forms.Label lDose3Name;
         private System.Windows.Forms.Label lDose3Result2;
         private System.Windows.Forms.Label lDose3Result1;

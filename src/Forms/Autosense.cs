@@ -43,7 +43,7 @@ namespace DosiBase.Forms
         uint LastEpd;
 
         bool free = true;
-        private Thread t;
+        private Thread _autosenseThread;
         private bool TerminalEnabled = true;
         private string Operation = "";
 
@@ -71,14 +71,14 @@ namespace DosiBase.Forms
         private void Autosense_Load(object sender, EventArgs e)
         {
             
-            Text = ("DosiBase Terminal " + Program.PRODUCT_VERSION).Trim();
+            Text = (Program.PRODUCT_NAME + " " + Program.PRODUCT_VERSION).Trim();
             UpdateUnits();
             btnSignOut.Text = Program.Translate(btnSignOut.Text);
             CreateHandles(this);
-            t = new Thread(Autosensing);
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start();
-            lVersion.Text = "v.:" + Program.PRODUCT_VERSION.ToString();
+            _autosenseThread = new Thread(Autosensing);
+            _autosenseThread.SetApartmentState(ApartmentState.STA);
+            _autosenseThread.Start();
+            lVersion.Text = "v.:" + Program.PRODUCT_VERSION;
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace DosiBase.Forms
                 {
                     if (Exiting)
                     {
-                        t.Abort();
+                        _autosenseThread.Abort();
                         Program.EpdStack.CloseEPD();
                         return;
                     }
@@ -840,7 +840,7 @@ namespace DosiBase.Forms
                     
 
 
-                    FillTreashold(Values);
+                    FillThreshold(Values);
                     SetPanel(panelIssue, 'I');
                 
                     SetStatus(lIssueName, WearerName);
@@ -870,17 +870,15 @@ namespace DosiBase.Forms
                 stringsArray = Log.ToArray();
             }
 
-            var textboxControl = tbLog;
-
             if (stringsArray != null && stringsArray.Length > 0)
             {
-                if (textboxControl.InvokeRequired)
+                if (tbLog.InvokeRequired)
                 {
                     try
                     {
-                        textboxControl.Invoke(new Action<TextBox, string[]>((textboxInstance, stringInstance) =>
+                        tbLog.Invoke(new Action<TextBox, string[]>((textboxInstance, stringInstance) =>
                         textboxInstance.Lines = stringInstance
-                    ), textboxControl, stringsArray);
+                    ), tbLog, stringsArray);
                     }
                     catch (Exception)
                     {
@@ -890,7 +888,7 @@ namespace DosiBase.Forms
                 }
                 else
                 {
-                    textboxControl.Lines = stringsArray;
+                    tbLog.Lines = stringsArray;
                 }
             }
 
@@ -907,8 +905,8 @@ namespace DosiBase.Forms
             {
 
 
-                l.Invoke(new Action<PictureBox, bool>((labelInstance, stringInstance) =>
-                labelInstance.Visible = Visible
+                l.Invoke(new Action<PictureBox, bool>((pictureInstance, visibleInstance) =>
+                pictureInstance.Visible = visibleInstance
                     ), l, Visible);
             }
             else
@@ -918,11 +916,11 @@ namespace DosiBase.Forms
         }
 
 
-        public static void SetPanel(Panel l, char s5)
+        public static void SetPanel(Panel l, char Mode)
         {
             int Size = 0;
             bool Visible;
-            if (s5 == '0')
+            if (Mode == '0')
             {
                 Visible = false;
             }
@@ -930,11 +928,11 @@ namespace DosiBase.Forms
             {
                 Visible = true;
             }
-            if (s5 == 'N')
+            if (Mode == 'N')
             {
                 Size = 560;
             }
-            if (s5 == 'G')
+            if (Mode == 'G')
             {
                 Size = 450;
             }
@@ -943,14 +941,14 @@ namespace DosiBase.Forms
             if (l.InvokeRequired)
             {
 
-                l.Invoke(new Action<Panel, bool>((labelInstance, InstanceData) =>
-               labelInstance.Visible = InstanceData
+                l.Invoke(new Action<Panel, bool>((panelInstance, visibleInstance) =>
+               panelInstance.Visible = visibleInstance
                     ), l, Visible);
 
                 if (Size != 0)
                 {
-                    l.Invoke(new Action<Panel,int>((labelInstance, InstanceData) =>
-                   labelInstance.Height = InstanceData
+                    l.Invoke(new Action<Panel,int>((panelInstance, heightInstance) =>
+                   panelInstance.Height = heightInstance
                         ), l, Size);
                 }
             }
@@ -961,9 +959,9 @@ namespace DosiBase.Forms
             }
         }
 
-        public static void SetStatus(Label l, string s2, Color SetColor)
+        public static void SetStatus(Label l, string Text, Color SetColor)
         {
-            if (s2 == null)
+            if (Text == null)
             {
                 return;
             }
@@ -974,7 +972,7 @@ namespace DosiBase.Forms
               
                 l.Invoke(new Action<Label, string>((labelInstance, stringInstance) =>
                 labelInstance.Text = stringInstance
-                    ), l, s2);
+                    ), l, Text);
 
 
                 l.Invoke(new Action<Label, Color>((labelColorInstance, colorInstance) =>
@@ -983,16 +981,16 @@ namespace DosiBase.Forms
             }
             else
             {
-                l.Text = s2;
+                l.Text = Text;
                 l.BackColor = SetColor;
             }
 
 
         }
 
-        public static void SetStatus(Label l, string s3)
+        public static void SetStatus(Label l, string Text)
         {
-            if (s3 == null)
+            if (Text == null)
             {
                 return;
             }
@@ -1005,11 +1003,11 @@ namespace DosiBase.Forms
                     if (stringInstance == "")
                         labelInstance.Visible = false;
                 }
-            ), l, s3);
+            ), l, Text);
             }
             else
             {
-                l.Text = s3;
+                l.Text = Text;
             }
 
 
@@ -1047,7 +1045,7 @@ namespace DosiBase.Forms
                     }
                     _httpListener?.Stop();
                     _listenerThread?.Abort();
-                    t.Abort();
+                    _autosenseThread.Abort();
                 }
                 else
                 {
@@ -1387,8 +1385,7 @@ namespace DosiBase.Forms
                 ImportFromJson("tThresholds", Thresholds);
             }
 
-            string responseString = pageData;
-            byte[] buffer = Encoding.UTF8.GetBytes(responseString);
+            byte[] buffer = Encoding.UTF8.GetBytes(pageData);
 
             response.ContentLength64 = buffer.Length;
             response.OutputStream.Write(buffer, 0, buffer.Length);
@@ -1496,15 +1493,15 @@ namespace DosiBase.Forms
             }
         }
 
-        private void timer1_Tick(object sender, EventArgs e)
+        private void timerMessage_Tick(object sender, EventArgs e)
         {
             IMessageBox.Text = "";
             timerMessage.Stop();
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void bRecreateIssueTable_Click(object sender, EventArgs e)
         {
-            using (var connection = new SQLiteConnection("Data Source=" + Program.dbFile + ";Version=3;"))
+            using (var connection = new SQLiteConnection(Program.connectionString))
             {
                 connection.Open();
 
@@ -1654,7 +1651,7 @@ namespace DosiBase.Forms
                 .Trim();  // Remove leading and trailing spaces
         }
 
-        private void FillTreashold(string Tasks)
+        private void FillThreshold(string Tasks)
         {
             if (Tasks == null)
             {
@@ -1665,11 +1662,11 @@ namespace DosiBase.Forms
 
             if (lvDeviceAlarmThreshold.InvokeRequired)
             {
-                lvDeviceAlarmThreshold.Invoke(new Action(() => FillTreashold(Tasks)));
+                lvDeviceAlarmThreshold.Invoke(new Action(() => FillThreshold(Tasks)));
                 return;
             }
 
-            var whiteList = Tasks.Split(',').Select(s => s).ToArray();
+            var whiteList = Tasks.Split(',');
             lvDeviceAlarmThreshold.BeginUpdate(); // Prevents redrawing until all items are added
             lvDeviceAlarmThreshold.Items.Clear();
             if (Tasks == "" || whiteList.Contains("0"))
@@ -1932,7 +1929,7 @@ namespace DosiBase.Forms
 
             if (Enable)
             {
-                // **Simple Timer**: Turns OFF after `seconds`
+                // Turns the relay off after `seconds`
                 timerRelay = new System.Timers.Timer(seconds * 1000);
                 timerRelay.AutoReset = false;
 
