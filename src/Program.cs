@@ -20,8 +20,8 @@ namespace DosiBase
         /// <summary>
         /// The ini file must already exist; ReadSettings throws when it is missing.
         /// </summary>
-        public static string FileIni = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\DosiTerminal\" + "DosiBase.ini";
-        public static string dbFile = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\DosiTerminal\" + @"database.db";
+        public static string FileIni = StartUpFolder + "DosiBase.ini";
+        public static string dbFile = StartUpFolder + @"database.db";
         public static string LanguageFolder = Path.GetDirectoryName(Application.ExecutablePath) + @"\LANG\";
 
         public const string PRODUCT_NAME = "DosiBase Terminal";
@@ -123,7 +123,7 @@ namespace DosiBase
                 MessageBox.Show("Database '" + dbFile + "' has been created!");
 
                 // Veritabanını açık tut
-                using (var conn = new SQLiteConnection("Data Source=" + dbFile + ";Version=3;"))
+                using (var conn = new SQLiteConnection(connectionString))
                 {
                     conn.Open();
 
@@ -324,7 +324,7 @@ namespace DosiBase
         {
             // Lines starting with '#' or ';' and blank lines are dropped. Lines are not trimmed
             // first, so an indented '#' line is kept.
-            IEnumerable<string> fileRows = File.ReadAllLines(FileIni).ToList().Where(s => !s.StartsWith("#") && !s.StartsWith(";") && !IsNullOrWhiteSpace(s)).ToList();
+            IEnumerable<string> fileRows = File.ReadAllLines(FileIni).Where(s => !s.StartsWith("#") && !s.StartsWith(";") && !IsNullOrWhiteSpace(s)).ToList();
 
             EPDCom = AssignSetting(fileRows, "EPDCom");            
             HttpListenerAddress = "http://" + GetLocalIPAddress() + ":" + AssignSetting(fileRows, "HttpListenerPort") + "/";
@@ -504,7 +504,7 @@ namespace DosiBase
             {
                 switch (Setting)
                 {
-                    case "ErrorLog": return StartUpFolder + "DosiBase Terminal.err";
+                    case "ErrorLog": return StartUpFolder + PRODUCT_NAME + ".err";
                     case "ImportFolder": return StartUpFolder;
                     case "Language": return "";
                     case "DigitsAfterDecimal": return "2";
@@ -521,7 +521,7 @@ namespace DosiBase
         /// <summary>
         /// Each call opens its own connection. Open or insert failures propagate to the caller.
         /// </summary>
-        public static void WriteLog(string s1)
+        public static void WriteLog(string Message)
         {
             using (SQLiteConnection m_dbConnection = new SQLiteConnection(connectionString))
             {
@@ -533,7 +533,7 @@ namespace DosiBase
                 using (SQLiteCommand command = new SQLiteCommand(query, m_dbConnection))
                 {
                     command.Parameters.AddWithValue("@Time", DateTime.Now.ToString(FullDateTimeFormat));
-                    command.Parameters.AddWithValue("@Value", s1);
+                    command.Parameters.AddWithValue("@Value", Message);
 
                     command.ExecuteNonQuery();
                 }
@@ -572,7 +572,7 @@ namespace DosiBase
                 return;
             }
 
-            string[] lines = File.ReadAllLines(LanguageFile).ToList().Where(s => !s.StartsWith("#") && !s.StartsWith(";") && !IsNullOrWhiteSpace(s)).ToArray();
+            string[] lines = File.ReadAllLines(LanguageFile).Where(s => !s.StartsWith("#") && !s.StartsWith(";") && !IsNullOrWhiteSpace(s)).ToArray();
 
             // Lines are read in pairs: the source text, then its translation. An odd last line
             // maps to itself.
